@@ -22,8 +22,6 @@ public sealed class SylaVan : BaseUnityPlugin
     /// </summary>
     private static ManualLogSource _log;
 
-    public SylaVan() { }
-
     private void Awake()
     {
         _log = Logger;
